@@ -4,7 +4,7 @@ using UnityEngine;
 /// <summary>
 /// 游戏配置
 /// </summary>
-public class GameConfig
+public class GameConfig : IManager
 {
     bool mShowLogFlag = true;
     public bool ShowLogFlag { get { return mShowLogFlag; } }

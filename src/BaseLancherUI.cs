@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Base of the launcher's panels.
+/// </summary>
+public class BaseLancherUI : MonoBehaviour
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Marks a class that ManagerCenter can hold.
+/// </summary>
+public interface IManager
+{
+}

@@ -1,0 +1,6 @@
+/// <summary>
+/// Version upgrade state, registered at start-up.
+/// </summary>
+public class VersionUpgradeManager : IManager
+{
+}
