@@ -4,5 +4,6 @@ using System;
 using UnityEngine;
 
 new GameObject("Lancher").AddComponent<AIStudentLancher>();
+ClientApp.Singleton.ExecuteHotFixFunction("SharedLibary.ClientApp", "Greet", new object[] { "the host" });
 int frames = PlayerLoop.Run(600);
 Console.WriteLine("Host: player loop ended after " + frames + " frames");

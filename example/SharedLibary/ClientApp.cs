@@ -49,6 +49,19 @@ namespace SharedLibary
             LogUtils.Log("Module: OnDestory after " + frames + " frames");
         }
 
+        /// <summary>
+        /// Called by the host through ClientApp.ExecuteHotFixFunction.
+        /// </summary>
+        public void Greet(string from)
+        {
+            LogUtils.Log("Module: greeted by " + from);
+        }
+
+        public void Ping()
+        {
+            LogUtils.Log("Module: ping");
+        }
+
         IEnumerator CountFrames()
         {
             for (int i = 1; i <= 3; i++)
