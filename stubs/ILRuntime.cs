@@ -24,7 +24,6 @@ namespace ILRuntime.Runtime.Enviorment
     public class AppDomain
     {
         readonly Dictionary<Type, CrossBindingAdaptor> crossBindingAdaptors = new Dictionary<Type, CrossBindingAdaptor>();
-        internal Assembly module;
 
         public Dictionary<string, IType> LoadedTypes { get; } = new Dictionary<string, IType>();
         public Dictionary<MethodBase, CLRRedirectionDelegate> RedirectMap { get; } = new Dictionary<MethodBase, CLRRedirectionDelegate>();
@@ -46,9 +45,8 @@ namespace ILRuntime.Runtime.Enviorment
         {
             using var bytes = new MemoryStream();
             stream.CopyTo(bytes);
-            module = Assembly.Load(bytes.ToArray());
-            foreach (var type in module.GetTypes())
-                LoadedTypes[type.FullName] = new ILType(type, this);
+            foreach (var type in Assembly.Load(bytes.ToArray()).GetTypes())
+                LoadedTypes[type.FullName] = new ILType(type);
         }
 
         public void RegisterCrossBindingAdaptor(CrossBindingAdaptor adaptor)
@@ -159,7 +157,7 @@ namespace ILRuntime.CLR.TypeSystem
 
     public class CLRType : IType
     {
-        const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
+        protected const BindingFlags All = BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;
         public CLRType(Type type) { TypeForCLR = type; }
         public string FullName => TypeForCLR.FullName;
         public Type TypeForCLR { get; }
@@ -171,24 +169,23 @@ namespace ILRuntime.CLR.TypeSystem
             return m == null ? null : new CLRMethod { Method = m };
         }
         public virtual IMethod GetVirtualMethod(IMethod method) => method;
+    }
 
-        // Methods declared by the module's own types, from this type up to its first CLR base.
-        protected IMethod FindScriptMethod(Assembly module, string name, int paramCount)
+    /// <summary>A type of a loaded module: its lookups see only the methods that the module declares.</summary>
+    public class ILType : CLRType
+    {
+        public ILType(Type type) : base(type) { }
+
+        // Methods declared by the module's own types, from this type up to its first base outside the module.
+        public override IMethod GetMethod(string name, int paramCount)
         {
-            for (Type t = TypeForCLR; t != null && t.Assembly == module; t = t.BaseType)
+            for (Type t = TypeForCLR; t != null && t.Assembly == TypeForCLR.Assembly; t = t.BaseType)
                 foreach (var m in t.GetMethods(All | BindingFlags.DeclaredOnly))
                     if (m.Name == name && m.GetParameters().Length == paramCount)
                         return new ILMethod { Method = m };
             return null;
         }
-    }
 
-    /// <summary>A type of the loaded module: its lookups see only the module's own methods.</summary>
-    public class ILType : CLRType
-    {
-        readonly ILRuntime.Runtime.Enviorment.AppDomain domain;
-        public ILType(Type type, ILRuntime.Runtime.Enviorment.AppDomain domain) : base(type) { this.domain = domain; }
-        public override IMethod GetMethod(string name, int paramCount) => FindScriptMethod(domain.module, name, paramCount);
         public override IMethod GetVirtualMethod(IMethod method) => GetMethod(method.Name, method.ParameterCount) ?? method;
     }
 }

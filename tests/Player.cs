@@ -30,6 +30,16 @@ static class Player
         new GameObject("Lancher").AddComponent<AIStudentLancher>();
     }
 
+    /// <summary>The program's script domain, with the scripts of Scripts.cs loaded as a module.</summary>
+    public static ILRuntime.Runtime.Enviorment.AppDomain Scripts()
+    {
+        Start();
+        var domain = MethodManager.Singleton.AppDomain;
+        if (!domain.LoadedTypes.ContainsKey("Scripts.Key"))
+            domain.LoadAssembly(new MemoryStream(File.ReadAllBytes(typeof(Player).Assembly.Location)));
+        return domain;
+    }
+
     public static void Frames(int count)
     {
         for (int i = 0; i < count; i++) PlayerLoop.Frame();
