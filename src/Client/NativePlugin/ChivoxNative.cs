@@ -82,6 +82,9 @@ namespace Client.NativePlugin
 
         Action<String> mCallback;
 
+        // Native code keeps the callback until aiengine_stop, so one delegate stays alive for it.
+        static aiengine_callback mOnCallBack = OnAIEngineCallBack;
+
         private bool bRecording = false;
 
 
@@ -122,7 +125,7 @@ namespace Client.NativePlugin
             byte[] m = new byte[4096];
 
             // Results come back through OnAIEngineCallBack, which routes them to mCallback.
-            int nret = aiengine_start(mEngine, param, id, OnAIEngineCallBack, IntPtr.Zero);
+            int nret = aiengine_start(mEngine, param, id, mOnCallBack, IntPtr.Zero);
             if (nret != 0)
             {
                 // A nonzero engine code is passed back unchanged, and the microphone is not
