@@ -96,7 +96,7 @@ namespace BestHTTP
         {
             HTTPUpdateDelegator.Create();
             State = HTTPRequestStates.Queued;
-            Task.Run(Process);
+            new Thread(Process) { IsBackground = true }.Start();
             return this;
         }
 
@@ -123,7 +123,7 @@ namespace BestHTTP
         {
             State = HTTPRequestStates.Processing;
             var proxy = HTTPManager.Proxy;
-            var handler = new SocketsHttpHandler { UseProxy = proxy != null, Proxy = proxy == null ? null : new WebProxy(proxy.Address) };
+            var handler = new SocketsHttpHandler { ConnectTimeout = TimeSpan.FromSeconds(20), UseProxy = proxy != null, Proxy = proxy == null ? null : new WebProxy(proxy.Address) };
             var message = new HttpRequestMessage(new HttpMethod(MethodType.ToString().ToUpperInvariant()), Uri) { Content = BuildContent() };
             message.Headers.ConnectionClose = !IsKeepAlive;
             foreach (var h in headers)
@@ -154,7 +154,7 @@ namespace BestHTTP
             }
             catch (Exception e)
             {
-                Finish(aborted ? HTTPRequestStates.Aborted : cancel.IsCancellationRequested ? HTTPRequestStates.TimedOut : HTTPRequestStates.Error, null, e);
+                Finish(aborted ? HTTPRequestStates.Aborted : e.InnerException is TimeoutException ? HTTPRequestStates.ConnectionTimedOut : cancel.IsCancellationRequested ? HTTPRequestStates.TimedOut : HTTPRequestStates.Error, null, e);
             }
         }
 
