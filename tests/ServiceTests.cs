@@ -27,6 +27,7 @@ public class ServiceTests
     [Fact]
     public void DeviceAnswersFromThisMachine()
     {
+        Player.Start();
         Device device = Client.NativePlugins.device;
         Assert.Same(device, Client.NativePlugins.device);
         Assert.Equal(SystemInfo.deviceName, device.GetDeviceName());
