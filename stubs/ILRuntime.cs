@@ -233,7 +233,6 @@ namespace ILRuntime.Runtime.Stack
     {
         public ObjectTypes ObjectType;
         public int Value;
-        public int ValueLow;
 
         public static object ToObject(StackObject* esp, Enviorment.AppDomain appdomain, IList<object> mStack) =>
             esp->ObjectType switch
