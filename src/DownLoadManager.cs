@@ -166,7 +166,8 @@ public class DownLoadManager : IManager
                 }
             }
 
-            if (mDownLoading.ContainsKey(url))
+            // The URL stays tracked until this request ends: it fails or its last chunk arrives.
+            if ((resp == null || resp.IsSuccess == false || resp.IsStreamingFinished) && mDownLoading.TryGetValue(url, out var tracked) && tracked == req)
             {
                 mDownLoading.Remove(url);
             }

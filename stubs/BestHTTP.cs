@@ -140,6 +140,8 @@ namespace BestHTTP
                     result.Headers.Concat(result.Content.Headers).ToDictionary(h => h.Key, h => h.Value.ToList(), StringComparer.OrdinalIgnoreCase));
                 long length = result.Content.Headers.ContentLength ?? 0;
                 using var body = result.Content.ReadAsStream(cancel.Token);
+                // Abort and Timeout also stop a body that is still arriving.
+                using var stop = cancel.Token.Register(result.Dispose);
                 if (UseStreaming && response.IsSuccess)
                     ReadStreamed(body, response, length);
                 else
@@ -193,8 +195,10 @@ namespace BestHTTP
             });
         }
 
+        // After Abort, only the last call runs: state Aborted and no response.
         void Deliver(HTTPResponse response, bool finished)
         {
+            if (aborted && !finished) return;
             if (response != null) response.IsStreamingFinished = finished;
             Callback?.Invoke(this, response);
         }

@@ -12,7 +12,7 @@ using Xunit;
 
 /// <summary>
 /// A loopback HTTP server that records each request. A target ending in 404 or 500 gets that code and "boom",
-/// "slow" no answer, ".bin" Data, any other "ok " and the target; "Range: bytes=N-" gives 206 and the rest.
+/// "slow.bin" only the first 131,072 bytes of Data and then waits, ".bin" Data, any other "ok " and the target; "Range: bytes=N-" gives 206 and the rest.
 /// </summary>
 class LoopServer : IDisposable
 {
@@ -44,7 +44,6 @@ class LoopServer : IDisposable
         s.ReadExactly(body);
         var target = lines[0].Split(' ')[1];
         Seen.Enqueue(new Req(lines[0], headers, Encoding.UTF8.GetString(body)));
-        if (target.EndsWith("slow")) { s.ReadByte(); return; }
         int code = target.EndsWith("404") ? 404 : target.EndsWith("500") ? 500 : 200;
         var data = target.EndsWith(".bin") ? Data : Encoding.UTF8.GetBytes(code == 200 ? "ok " + target : "boom");
         if (headers.TryGetValue("Range", out var range))
@@ -53,6 +52,7 @@ class LoopServer : IDisposable
             code = 206;
         }
         s.Write(Encoding.ASCII.GetBytes($"HTTP/1.1 {code} X\r\nContent-Length: {data.Length}\r\nConnection: close\r\n\r\n"));
+        if (target.EndsWith("slow.bin") && range == null) { s.Write(data[..131072]); s.ReadByte(); return; }
         s.Write(data);
     }
 
@@ -119,12 +119,24 @@ public class HttpTests
         Player.RunUntil(() => failed != null);
         Assert.Equal(server.Url + "404", failed);
 
-        var req = DownLoadManager.Singleton.HttpDownLoad(server.Url + "slow", null, u => failed = u, null, "");
-        Player.RunUntil(() => server.Seen.Any(r => r.Line.Contains("slow")));
-        Assert.True(DownLoadManager.Singleton.AbortDownLoad(server.Url + "slow"));
-        Assert.False(DownLoadManager.Singleton.AbortDownLoad(server.Url + "unknown"));
-        Player.RunUntil(() => failed == server.Url + "slow");
-        Assert.Equal(HTTPRequestStates.Aborted, req.State);
+        string url = server.Url + "slow.bin", tmp = Path.Combine(PathUtils.TempPath, "slow.bin");
+        byte[] got = null;
+        int failures = 0;
+        long reported = 0;
+        var req = DownLoadManager.Singleton.HttpDownLoad(url, (u, b) => got = b, u => failures++, (d, l) => reported = d, "", true);
+        Player.RunUntil(() => reported == 131072);
+        Assert.True(DownLoadManager.Singleton.AbortDownLoad(url));
+        Assert.False(DownLoadManager.Singleton.AbortDownLoad(url));
+        Player.RunUntil(() => failures == 1);
+        Player.Frames(5);
+        Assert.Equal((HTTPRequestStates.Aborted, 1, null), (req.State, failures, got));
+        string kept = File.ReadAllText(tmp + "DownloadedLen");
+        Assert.Equal(long.Parse(kept), new FileInfo(tmp).Length);
+
+        DownLoadManager.Singleton.HttpDownLoad(url, (u, b) => got = b, null, null, "", true);
+        Player.RunUntil(() => got != null);
+        Assert.Equal("bytes=" + kept + "-", server.Last("slow.bin").Headers["Range"]);
+        Assert.Equal(server.Data, got);
     }
 
     [Fact]
