@@ -16,7 +16,9 @@ public class AIStudentManagerConstructor : IManagerConstructor
 		if (editor)
 		{
 			// Only the editor path calls Init on the method manager here.
-			ManagerCenter.Singleton.Add(new MethodManager(new AIStudentMethodAdapter(), methodName).Init());
+			// It is added first, because Init finds the module's path through MethodManager.Singleton.
+			ManagerCenter.Singleton.Add(new MethodManager(new AIStudentMethodAdapter(), methodName));
+			MethodManager.Singleton.Init();
 		}
 		else
 		{

@@ -49,6 +49,21 @@ public class StartTests
     }
 
     [Fact]
+    public void EditorPathLoadsTheModuleOnceAndRunsIt()
+    {
+        Player.Start();
+        MethodManager.Singleton.OnExitMethod();
+        typeof(ManagerCenter).GetField("managerConstructor", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(ManagerCenter.Singleton, null);
+        Func<string, int> count = text => { lock (Player.Logs) return Player.Logs.FindAll(l => l.StartsWith(text)).Count; };
+        int loaded = count("Appdomain Loaded!"), awakes = count("Module: Awake"), timers = count("Module: timer fired");
+        var lancher = new GameObject("Lancher");
+        lancher.AddComponent<EditorRunScript>();
+        lancher.AddComponent<AIStudentLancher>();
+        Player.Frames(20);
+        Assert.Equal(new[] { loaded + 1, awakes + 1, timers + 1 }, new[] { count("Appdomain Loaded!"), count("Module: Awake"), count("Module: timer fired") });
+    }
+
+    [Fact]
     public void HostCallsModuleFunctions()
     {
         Player.Start();
