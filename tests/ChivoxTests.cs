@@ -74,6 +74,12 @@ public class ChivoxTests
         var other = new ChivoxNative();
         other.ChivoxNew("{}", null);
         Assert.Equal(0, other.ChivoxDelete());
+        // A deleted engine is forgotten: the next ChivoxNew creates and reports a new one.
+        bool? again = null;
+        other.ChivoxNew("{}", ok => again = ok);
+        Player.Frames(10);
+        Assert.True(again);
+        Assert.Equal(0, other.ChivoxDelete());
 
         // The serial number is the licence step: the engine refuses it, so only a piece of its error comes back.
         byte[] answer = new byte[512];

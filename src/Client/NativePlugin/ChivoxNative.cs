@@ -97,12 +97,14 @@ namespace Client.NativePlugin
             if (mEngine == IntPtr.Zero)
             {
                 mEngine = aiengine_new(jsonConfig);
+                bool bSuccessed = mEngine != IntPtr.Zero;
               
-               // Success is reported 0.1 s later through LeanTween, not during this call.
+               // The result is reported 0.1 s later through LeanTween, not during this call: false
+               // when the native engine could not be created.
                var lean = LeanTween.delayedCall(0.1f, () =>
                  {
 
-                     callback?.Invoke(true);
+                     callback?.Invoke(bSuccessed);
 
                  });
 
@@ -190,7 +192,10 @@ namespace Client.NativePlugin
                 // -1 means no engine was created.
                 return -1;
             }
-            return aiengine_delete(mEngine);
+            int nret = aiengine_delete(mEngine);
+            // The freed engine is forgotten, so the next ChivoxNew creates a new one.
+            mEngine = IntPtr.Zero;
+            return nret;
         }
 
         /// <summary>
