@@ -57,7 +57,12 @@ public class ServiceTests
         dialog.OnSystemCallback("5");
         dialog.ShowMessage("Saved", "Done", "ok", new SystemDialog.MessageParams(() => hits.Add("ok")));
         dialog.OnSystemCallback("5");
-        Assert.Equal(new[] { "declined", "no", "ok" }, hits);
+        // A dialog that a callback opens keeps its own callbacks.
+        dialog.ShowDialog("Leave", "Sure?", "yes", "no", new SystemDialog.MessageParams(() =>
+            dialog.ShowMessage("Bye", "Saved", "ok", new SystemDialog.MessageParams(() => hits.Add("bye")))));
+        dialog.OnSystemCallback("3");
+        dialog.OnSystemCallback("5");
+        Assert.Equal(new[] { "declined", "no", "ok", "bye" }, hits);
     }
 
     static T Field<T>(object owner, string name) =>

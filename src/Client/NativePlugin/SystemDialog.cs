@@ -120,29 +120,31 @@ namespace Client.NativePlugin
             {
                 return;
             }
-            // Codes outside the enum match no case but still clear the callbacks.
+            // The callbacks are cleared before one runs, so each dialog fires at most once and a repeated
+            // code is ignored, while a dialog that the callback opens keeps its own. Codes outside the enum
+            // match no case but still clear them.
+            MessageParams msgParam = mMsgParam;
+            mMsgParam = null;
             switch ((CallBackType)StringUtils.StringToInt(code))
             {
                 case CallBackType.RateUs_Rate:
                 case CallBackType.Dialog_Yes:
                 case CallBackType.Message_Ok:
-                    if (mMsgParam.Param0 != null)
-                        mMsgParam.Param0();
+                    if (msgParam.Param0 != null)
+                        msgParam.Param0();
                     break;
                 case CallBackType.RateUs_Remind:
                 case CallBackType.Dialog_No:
-                    if (mMsgParam.Param1 != null)
-                        mMsgParam.Param1();
+                    if (msgParam.Param1 != null)
+                        msgParam.Param1();
                     break;
                 case CallBackType.RateUs_Declined:
-                    if (mMsgParam.Param2 != null)
-                        mMsgParam.Param2();
+                    if (msgParam.Param2 != null)
+                        msgParam.Param2();
                     break;
                 default:
                     break;
             }
-            // Clearing here makes each dialog fire at most once. A repeated code is ignored.
-            mMsgParam = null;
         }
 
     }
