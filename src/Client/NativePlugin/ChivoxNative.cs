@@ -51,19 +51,19 @@ namespace Client.NativePlugin
         {
 
             // Decoding uses the platform default encoding, not UTF-8.
-            string strstr = System.Text.Encoding.Default.GetString(message);
+            string text = System.Text.Encoding.Default.GetString(message);
 
             Loom.QueueOnMainThread(() =>
             {
                 // Anything after the last '}' is cut off so only the JSON text is passed on. With
                 // no '}', the whole string is passed.
-                if (strstr.LastIndexOf("}") == -1)
+                if (text.LastIndexOf("}") == -1)
                 {
-                    ChivoxEngine.Singleton.OnCallBack(strstr);
+                    ChivoxEngine.Singleton.OnCallBack(text);
                 }
                 else
                 {
-                    ChivoxEngine.Singleton.OnCallBack(strstr.Substring(0, strstr.LastIndexOf("}") + 1));
+                    ChivoxEngine.Singleton.OnCallBack(text.Substring(0, text.LastIndexOf("}") + 1));
                 }
             });
 
@@ -101,7 +101,7 @@ namespace Client.NativePlugin
               
                // The result is reported 0.1 s later through LeanTween, not during this call: false
                // when the native engine could not be created.
-               var lean = LeanTween.delayedCall(0.1f, () =>
+               LeanTween.delayedCall(0.1f, () =>
                  {
 
                      callback?.Invoke(bSuccessed);
@@ -124,7 +124,6 @@ namespace Client.NativePlugin
             }
             byte[] param = Encoding.UTF8.GetBytes(jsonParam);
             byte[] id = new byte[64];
-            byte[] m = new byte[4096];
 
             // Results come back through OnAIEngineCallBack, which routes them to mCallback.
             int nret = aiengine_start(mEngine, param, id, mOnCallBack, IntPtr.Zero);
