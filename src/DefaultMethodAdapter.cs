@@ -105,7 +105,7 @@ public class DefaultMethodAdapter : IMethodAdapter
         });
         appDomain.DelegateManager.RegisterMethodDelegate<Spine.AnimationState.TrackEntryDelegate>();
         // Spine track callbacks take a TrackEntry; the cast relies on the Action of TrackEntry
-        // registered at 325.
+        // registered further down.
         appDomain.DelegateManager.RegisterDelegateConvertor<Spine.AnimationState.TrackEntryDelegate>((action) =>
         {
             return new Spine.AnimationState.TrackEntryDelegate((a) =>
